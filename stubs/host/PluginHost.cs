@@ -103,9 +103,11 @@ namespace VVVV.Host
 			return FOutputs[pin].Read();
 		}
 
-		// Runs one frame: vvvv hands Evaluate the largest slice count of the inputs.
-		public void Evaluate()
+		// Runs one frame: the messages become the Input pin's slices, and vvvv hands Evaluate the
+		// largest slice count of the inputs.
+		public void Frame(params string[] messages)
 		{
+			Set("Input", messages);
 			FNode.Evaluate(FInputs.Values.Max(p => p.SliceCount));
 		}
 	}

@@ -33,11 +33,11 @@ if (lines.Count > 0)
 
 void RunFrame()
 {
-	host.Set("Input", lines.ToArray());
+	var messages = lines.ToArray();
 	lines.Clear();
 	try
 	{
-		host.Evaluate();
+		host.Frame(messages);
 	}
 	catch (Exception e)
 	{
