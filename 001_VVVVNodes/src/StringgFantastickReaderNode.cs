@@ -129,7 +129,8 @@ namespace VVVV.Nodes
 			
 			FBinSize.SliceCount = fInput.SliceCount;
 			// Words from every line are written back to back into this spread, so it is sized
-			// large up front and trimmed to the real word count once all lines are parsed.
+			// large up front, grown for a line that would not fit, and trimmed to the real word
+			// count once all lines are parsed.
 			FOutput.SliceCount = 99;
 			// Touch outputs always hold one slice per touch slot, so a touch number from a message
 			// indexes them directly.
@@ -157,6 +158,7 @@ namespace VVVV.Nodes
 				var tmpLine = fInput[j];
 				var tmp = tmpLine.Split(' ');
 			
+				FOutput.SliceCount = Math.Max(FOutput.SliceCount, c+tmp.Length);
 				for(int l=0;l<tmp.Length;l++) {
 					// Each line's words start at offset c, the total word count of earlier lines;
 					// lines of 3 and 4 words fill slices 0-2 and 3-6.
@@ -222,8 +224,9 @@ namespace VVVV.Nodes
 						break;
 					case "B":
 						touch = Convert.ToInt16(tmp[3])-1;
-						// A touch number outside 1 to MAX_TOUCHES gives an index outside the touch
-						// slots.
+						// A touch number outside 1 to MAX_TOUCHES has no touch slot, so the message
+						// is ignored.
+						if(touch < 0 || touch >= MAX_TOUCHES) { break; }
 						FIsTouching[touch] = true;
 						FTouchBegin[touch] = true;
 						FTouchX[touch] = Convert.ToInt16(tmp[1]);
@@ -231,6 +234,7 @@ namespace VVVV.Nodes
 						break;
 					case "M":
 						touch = Convert.ToInt16(tmp[3])-1;
+						if(touch < 0 || touch >= MAX_TOUCHES) { break; }
 						FIsTouching[touch] = true;
 						FTouchMove[touch] = true;
 						FTouchX[touch] = Convert.ToInt16(tmp[1]);
@@ -238,6 +242,7 @@ namespace VVVV.Nodes
 						break;
 					case "E":
 						touch = Convert.ToInt16(tmp[3])-1;
+						if(touch < 0 || touch >= MAX_TOUCHES) { break; }
 						FIsTouching[touch] = false;
 						FTouchEnd[touch] = true;
 						FTouchX[touch] = Convert.ToInt16(tmp[1]);

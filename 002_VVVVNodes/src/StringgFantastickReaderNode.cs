@@ -64,8 +64,8 @@ namespace VVVV.Nodes
 			
 			// set dimensions
 			FBinSize.SliceCount = fInput.SliceCount;
-			// Words from every message are packed back to back in this spread; 99 is a fixed upper
-			// bound, and the real count is set once parsing ends.
+			// Words from every message are packed back to back in this spread; it starts at 99,
+			// grows for a message that would not fit, and the real count is set once parsing ends.
 			FOutput.SliceCount = 99;
 			// Touch outputs always have one slice per touch slot, zero-based, so touch id 1 maps
 			// to slot 0.
@@ -84,6 +84,7 @@ namespace VVVV.Nodes
 				string msg = fInput[i];
 				string[] bin = msg.Split(' ');
 				
+				FOutput.SliceCount = Math.Max(FOutput.SliceCount, j + bin.Length);
 				for(int i2=0; i2<bin.Length; i2++)
 				{
 					// Each message's words start at offset j, the total word count of earlier
@@ -112,8 +113,9 @@ namespace VVVV.Nodes
 						break;
 					case "B":
 						// Touch messages carry x, y and a one-based touch id after the command
-						// letter.
+						// letter; an id without a touch slot is ignored.
 						int index = Convert.ToInt16(bin[3]) - 1;
+						if(index < 0 || index >= MAX_TOUCHES) { break; }
 						FIsTouching[index] = true;
 						FTouchBegin[index] = true;
 						FTouchX[index] = Convert.ToInt16(bin[1]);
@@ -121,6 +123,7 @@ namespace VVVV.Nodes
 						break;
 					case "M":
 						index = Convert.ToInt16(bin[3]) - 1;
+						if(index < 0 || index >= MAX_TOUCHES) { break; }
 						FIsTouching[index] = true;
 						FTouchMove[index] = true;
 						FTouchX[index] = Convert.ToInt16(bin[1]);
@@ -128,6 +131,7 @@ namespace VVVV.Nodes
 						break;
 					case "E":
 						index = Convert.ToInt16(bin[3]) - 1;
+						if(index < 0 || index >= MAX_TOUCHES) { break; }
 						FIsTouching[index] = false;
 						FTouchEnd[index] = true;
 						FTouchX[index] = Convert.ToInt16(bin[1]);
