@@ -155,8 +155,7 @@ namespace VVVV.Nodes
 			FInputFiltered.SliceCount = 0;
 			
 			for(int j=0;j<fInput.SliceCount;j++) {
-				var tmpLine = fInput[j];
-				var tmp = tmpLine.Split(' ');
+				var tmp = fInput[j].Split(' ');
 			
 				FOutput.SliceCount = Math.Max(FOutput.SliceCount, c+tmp.Length);
 				for(int l=0;l<tmp.Length;l++) {
