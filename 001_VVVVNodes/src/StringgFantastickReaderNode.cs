@@ -164,11 +164,11 @@ namespace VVVV.Nodes
 					FOutput[l+c] = tmp[l];
 				}
 				
-				string filterTmp = tmp[0];
+				string cmd = tmp[0];
 				bool isFiltered = false;
 				
 				for(int k=0;k<fFilters.SliceCount && !isFiltered;k++) {
-					if(filterTmp.Equals(fFilters[k])) {
+					if(cmd.Equals(fFilters[k])) {
 						isFiltered = true;
 					}
 				}
@@ -179,7 +179,7 @@ namespace VVVV.Nodes
 				}
 				// The watches form an else-if chain, so a line whose first word matches several
 				// watch commands fills only the first of them.
-				if(filterTmp.Equals(fWatchCommand[0])) {
+				if(cmd.Equals(fWatchCommand[0])) {
 					FWatchFound[0] = true;
 					// When several lines match the same watch, the last one wins, since each match
 					// resizes and overwrites the output.
@@ -187,27 +187,27 @@ namespace VVVV.Nodes
 					for(int m=0; m<tmp.Length; m++) {
 						FWatchOutput[m] = tmp[m];
 					}
-				} else if(filterTmp.Equals(fWatch2Command[0])) {
+				} else if(cmd.Equals(fWatch2Command[0])) {
 					FWatch2Found[0] = true;
 					FWatch2Output.SliceCount = tmp.Length;
 					for(int m=0; m<tmp.Length; m++) {
 						FWatch2Output[m] = tmp[m];
 					}
-				} else if(filterTmp.Equals(fWatch3Command[0])) {
+				} else if(cmd.Equals(fWatch3Command[0])) {
 					FWatch3Found[0] = true;
 					FWatch3Output.SliceCount = tmp.Length;
 					for(int m=0; m<tmp.Length; m++) {
 						FWatch3Output[m] = tmp[m];
 					}
 				}
-				else if(filterTmp.Equals(fWatch4Command[0])) {
+				else if(cmd.Equals(fWatch4Command[0])) {
 					FWatch4Found[0] = true;
 					FWatch4Output.SliceCount = tmp.Length;
 					for(int m=0; m<tmp.Length; m++) {
 						FWatch4Output[m] = tmp[m];
 					}
 				}
-				else if(filterTmp.Equals(fWatch5Command[0])) {
+				else if(cmd.Equals(fWatch5Command[0])) {
 					FWatch5Found[0] = true;
 					FWatch5Output.SliceCount = tmp.Length;
 					for(int m=0; m<tmp.Length; m++) {
