@@ -20,7 +20,7 @@ namespace VVVV.Nodes
 	{
 		private const int MAX_TOUCHES = 5;
 		
-		#region Input
+		#region Pins
 		[Input("Input",DefaultString="")]
 		private ISpread<string> fInput;
 		
@@ -116,7 +116,7 @@ namespace VVVV.Nodes
 		
 		[Output("Watch5 Output")]
 		private ISpread<string> FWatch5Output;
-		#endregion Input
+		#endregion Pins
 		
 		[Import()]
 		private ILogger FLogger;
